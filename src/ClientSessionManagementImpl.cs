@@ -934,7 +934,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
 
                 sessionInfo = new ClientSessionInfo();
                 sessionInfo.Identifier = clientSession.Identifier;
-                clientSession.PrincipalName = clientSession.PrincipalName;
+                sessionInfo.PrincipalName = clientSession.PrincipalName;
 
                 sessionInfo.ClientLoginName = clientSession.ClientLoginName;
                 sessionInfo.ClientFullName = clientSession.ClientFullName;

@@ -6,8 +6,8 @@ using TrackIt.Utility.Common.Logging;
 namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
 {
     /// <summary>
-    /// Interceptor type resolution is cached in statics, so the configuration is read once per
-    /// application domain, even if that read fails.
+    /// Interceptor type resolution is cached in statics once it succeeds, so the configuration is
+    /// read once per application domain; a failed read is tried again, and reported, on every call.
     /// </summary>
     [System.Diagnostics.DebuggerNonUserCode]
     internal static class InterceptorHelper
@@ -33,10 +33,8 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                 {
                     if (!_interceptorClassInitialized)
                     {
-                        // The flag is set before the configuration is read. If resolution throws,
-                        // the first caller gets the error and later calls quietly fall back to the
-                        // default interceptor.
-                        _interceptorClassInitialized = true;
+                        // The flag is set only once resolution has succeeded, so a misconfigured
+                        // interceptor class is reported to every caller.
                         // Initialize interceptor type if it is defined in deployment
                         // configuration using InterceptorClass key.
                         String interceptorClassName;
@@ -57,6 +55,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                                                                          interceptorClassName);
                                 }
                             }
+                            _interceptorClassInitialized = true;
                         }
                         catch (BaseException)
                         {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using TrackIt.Core.ClientSession;
 using TrackIt.Core.Configuration;
 using TrackIt.Core.Credential;
 using TrackIt.Core.Security;
-using TrackIt.Core.SessionManagement.ClientSessionManagementImpl.Dao;
 using TrackIt.Framework.Component;
 using TrackIt.Utility.Common;
 using TrackIt.Utility.Common.Logging;
@@ -895,10 +895,8 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
             // impl stays null unless this call is the one that initializes the Singleton strategy.
             // In every other case it is fetched below.
             ClientSessionManagementImpl impl = null;
-            // This defaults to Singleton and is overwritten only by the call that initializes the
-            // strategy. Every later call stamps Singleton on the implementation, whatever the
-            // configured strategy.
-            InstanceCreationStrategyType creationStrategyType = InstanceCreationStrategyType.Singleton;
+            // The configured strategy, stamped on the implementation by every call.
+            InstanceCreationStrategyType creationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
 
             // This is double-checked locking on a static flag, so the configuration is read and
             // the strategy created once per application domain.
@@ -913,7 +911,6 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                     if (!IsCreationStrategyInitialized)
                     {
                         ImplementationClassName = ConfigurationManager.DeploymentSpec.ImplementationClass;
-                        creationStrategyType = ConfigurationManager.DeploymentSpec.InstanceCreationStrategy;
 
                         TrackIt.Core.Configuration.ConfigurationSection componentSection =
                             RampComponentConfiguration.GetComponentFrameworkConfigurationSection();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TrackIt.Core.ClientSession;
 using TrackIt.Core.Credential;
 using TrackIt.Core.Security;
-using TrackIt.Core.SessionManagement.ClientSessionManagementImpl.Dao;
 using TrackIt.Framework.Component;
 
 namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
