@@ -1,0 +1,68 @@
+using System;
+using TrackIt.Core.SessionManagement;
+using TrackIt.Framework.ErrorHandling;
+using Xunit;
+
+namespace SessionManagement.Tests
+{
+    /// <summary>
+    /// The component as its settings file configures it, each case loaded afresh.
+    /// </summary>
+    public class ConfigurationTests : SessionTest
+    {
+        private const int Administrator = 2;
+
+        [Fact]
+        public void AlwaysCreate_GivesEachServiceItsOwnImplementation()
+        {
+            IsolatedComponent component = new IsolatedComponent("AlwaysCreate", "");
+            dynamic first = component.GetInstance();
+            dynamic second = component.GetInstance();
+
+            dynamic session = first.OpenSession(component.Login(Administrator, "admin", "secret"));
+
+            Assert.True(second.IsValidSession(session.Identifier));
+            Assert.Equal("admin", first.GetClientSessionInfo(session.ClientCredentials).PrincipalName);
+            Exception notShared = Assert.ThrowsAny<Exception>(() => second.GetClientSessionInfo(session.ClientCredentials));
+            Assert.Equal((int) SessionManagementErrorCode.SessionInformationNotFound, (int) ((dynamic) notShared).ErrorCode);
+        }
+
+        [Fact]
+        public void InterceptorClass_IsPutBetweenTheServiceAndTheImplementation()
+        {
+            IsolatedComponent component = new IsolatedComponent("Singleton",
+                                                                "SessionManagement.Tests.RecordingInterceptor, SessionManagement.Tests");
+            dynamic service = component.GetInstance();
+            AddSession("tom", TomId, null);
+
+            Assert.True(service.IsTechnicianLoggedIn(TomId));
+            Assert.Equal(1, component.TestType("SessionManagement.Tests.RecordingInterceptor").GetField("Calls").GetValue(null));
+        }
+
+        [Fact]
+        public void InterceptorClass_ThatCannotBeFound_IsReportedOnEveryCall()
+        {
+            IsolatedComponent component = new IsolatedComponent("Singleton", "No.Such.Interceptor");
+
+            for (int call = 0; call < 2; call++)
+            {
+                Exception misconfigured = Assert.ThrowsAny<Exception>(() => component.GetInstance());
+                Assert.Equal(ErrorCode.ComponentInitializationError, (ErrorCode) (int) ((dynamic) misconfigured).ErrorCode);
+            }
+        }
+    }
+
+    /// <summary>
+    /// An interceptor the tests configure: it counts the calls it passes on.
+    /// </summary>
+    public class RecordingInterceptor : SessionManagementInterceptor
+    {
+        public static int Calls;
+
+        public override bool IsTechnicianLoggedIn(int technicianId)
+        {
+            Calls++;
+            return base.IsTechnicianLoggedIn(technicianId);
+        }
+    }
+}
