@@ -35,38 +35,20 @@ namespace TrackIt.Core.Security
         {
             bool internalLogin = loginInformation.AuthenticationType == AuthenticationType.Internal;
             bool valid;
-            DBSession session = DBSession.OpenNew(null);
-            try
+            if (loginInformation.LoginType == LoginType.User)
             {
-                using (session.Connect())
-                {
-                    if (loginInformation.LoginType == LoginType.User)
-                    {
-                        User user = internalLogin
-                                        ? UserDAO.Instance().GetByLogin(session, loginInformation.LoginName)
-                                        : UserDAO.Instance().GetByDomainUser(session, loginInformation.DomainLoginName);
-                        valid = !internalLogin ||
-                                user.SelfService.AuthorizationInfo.Internal.Password == loginInformation.Password;
-                    }
-                    else
-                    {
-                        Technician technician = GetTechnician(session, loginInformation);
-                        valid = (!internalLogin || technician.Password == loginInformation.Password) &&
-                                (loginInformation.LoginType != LoginType.Administrator || technician.IsAdministrator);
-                    }
-                }
+                User user = Find(session => internalLogin
+                                                ? UserDAO.Instance().GetByLogin(session, loginInformation.LoginName)
+                                                : UserDAO.Instance().GetByDomainUser(session, loginInformation.DomainLoginName));
+                valid = user != null &&
+                        (!internalLogin || user.SelfService.AuthorizationInfo.Internal.Password == loginInformation.Password);
             }
-            catch (ObjectNotFoundException)
+            else
             {
-                valid = false;
-            }
-            catch (MultipleObjectsFoundException)
-            {
-                valid = false;
-            }
-            finally
-            {
-                session.Close();
+                Technician technician = Find(session => GetTechnician(session, loginInformation));
+                valid = technician != null &&
+                        (!internalLogin || technician.Password == loginInformation.Password) &&
+                        (loginInformation.LoginType != LoginType.Administrator || technician.IsAdministrator);
             }
             if (!valid)
             {
@@ -109,26 +91,8 @@ namespace TrackIt.Core.Security
             {
                 return false;
             }
-            DBSession session = DBSession.OpenNew(null);
-            try
-            {
-                using (session.Connect())
-                {
-                    return GetTechnician(session, loginInformation).IsAdministrator;
-                }
-            }
-            catch (ObjectNotFoundException)
-            {
-                return false;
-            }
-            catch (MultipleObjectsFoundException)
-            {
-                return false;
-            }
-            finally
-            {
-                session.Close();
-            }
+            Technician technician = Find(session => GetTechnician(session, loginInformation));
+            return technician != null && technician.IsAdministrator;
         }
 
         /// <summary>
@@ -166,6 +130,34 @@ namespace TrackIt.Core.Security
         /// </summary>
         public void Dispose()
         {
+        }
+
+        /// <summary>
+        /// Reads the one stored object a look-up finds, in a database session of its own.
+        /// </summary>
+        /// <returns>The object, or null when the look-up finds none or more than one.</returns>
+        private static T Find<T>(Func<DBSession, T> lookUp) where T : class
+        {
+            DBSession session = DBSession.OpenNew(null);
+            try
+            {
+                using (session.Connect())
+                {
+                    return lookUp(session);
+                }
+            }
+            catch (ObjectNotFoundException)
+            {
+                return null;
+            }
+            catch (MultipleObjectsFoundException)
+            {
+                return null;
+            }
+            finally
+            {
+                session.Close();
+            }
         }
 
         private static Technician GetTechnician(DBSession session, LoginInfo loginInformation)
