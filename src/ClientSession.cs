@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using TrackIt.Core.Credential;
 using TrackIt.Core.ClientSession;
 
@@ -9,7 +10,8 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
     public class ClientSession : IClientSession
     {
         /// <summary>
-        /// Named values live only in memory and are not written when the session is serialized.
+        /// Named values live only in memory and are not written when the session is serialized; a
+        /// deserialized session starts with none.
         /// </summary>
         [NonSerialized]
         private Dictionary<string, object> _sessionObjectCache;
@@ -135,6 +137,12 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         // == CONSTRUCTOR(S) ==
 
         public ClientSession()
+        {
+            _sessionObjectCache = new Dictionary<string,object>();
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
         {
             _sessionObjectCache = new Dictionary<string,object>();
         }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using TrackIt.Core.ClientSession;
 using TrackIt.Core.Credential;
 using TrackIt.Core.SessionManagement;
@@ -183,6 +185,17 @@ namespace SessionManagement.Tests
             session.RemoveAttribute("never set");
             Assert.Equal(new[] { "size" }, session.GetAttributesNames());
             Assert.Throws<KeyNotFoundException>(() => session.GetAttribute("colour"));
+
+            // A session passed on in serialized form keeps no named values, and takes new ones.
+            DataContractSerializer serializer = new DataContractSerializer(typeof(ClientSession));
+            MemoryStream stream = new MemoryStream();
+            serializer.WriteObject(stream, session);
+            stream.Position = 0;
+            ClientSession copy = (ClientSession) serializer.ReadObject(stream);
+            Assert.Equal(session.Identifier.Id, copy.Identifier.Id);
+            Assert.Empty(copy.GetAttributesNames());
+            copy.SetAttribute("colour", "green");
+            Assert.Equal("green", copy.GetAttribute("colour"));
         }
 
         [Fact]
