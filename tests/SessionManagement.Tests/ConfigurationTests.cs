@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using TrackIt.Core.SessionManagement;
 using TrackIt.Framework.ErrorHandling;
 using Xunit;
@@ -25,6 +26,12 @@ namespace SessionManagement.Tests
             Assert.Equal("admin", first.GetClientSessionInfo(session.ClientCredentials).PrincipalName);
             Exception notShared = Assert.ThrowsAny<Exception>(() => second.GetClientSessionInfo(session.ClientCredentials));
             Assert.Equal((int) SessionManagementErrorCode.SessionInformationNotFound, (int) ((dynamic) notShared).ErrorCode);
+
+            // The later service's own implementation is marked AlwaysCreate too, so disposing the
+            // service disposes it.
+            object interceptor = Field(second, "_interceptor");
+            object implementation = Field(interceptor.GetType().GetProperty("SecureDelegator").GetValue(interceptor), "impl");
+            Assert.Equal("AlwaysCreate", implementation.GetType().GetProperty("CreationStrategyType").GetValue(implementation).ToString());
         }
 
         [Fact]
@@ -49,6 +56,11 @@ namespace SessionManagement.Tests
                 Exception misconfigured = Assert.ThrowsAny<Exception>(() => component.GetInstance());
                 Assert.Equal(ErrorCode.ComponentInitializationError, (ErrorCode) (int) ((dynamic) misconfigured).ErrorCode);
             }
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 
