@@ -17,7 +17,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         /// default interceptor.
         /// </summary>
         private static Type _interceptorClassReflectedType;
-        private static bool _interceptorClassInitialized;
+        private static volatile bool _interceptorClassInitialized;
 
         /// <summary>
         /// Gets session management interceptor instance.

@@ -44,7 +44,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         /// Flag to indicate that Creation Strategy has been initialized.
         /// </summary>
         ///
-        private static Boolean IsCreationStrategyInitialized;
+        private static volatile Boolean IsCreationStrategyInitialized;
         //Dispose flag
         private bool _disposed;
 
