@@ -855,9 +855,8 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                     // The shared singleton is fetched again under the lock, so it is reinitialized
                     // once for all wrappers.
                     var impl = (ClientSessionManagementImpl) CreationStrategy.GetInstance(ImplementationClassName);
-                    // The stored credentials from OnInit are used for reinit; the initData
-                    // argument is ignored.
-                    impl.OnReinit(_credentials);
+                    // The singleton is reinitialized with the new initialization data.
+                    impl.OnReinit(initData);
                 }
             }
         }
