@@ -170,8 +170,11 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             // Throws instead of returning false, for callers that must not carry on with a session
             // the service no longer recognises.
-            if (!SessionManagementFactory.GetInstance().IsValidSession(this.Identifier))
-                throw new InvalidClientSessionException();
+            using (SessionManagement session = SessionManagementFactory.GetInstance())
+            {
+                if (!session.IsValidSession(this.Identifier))
+                    throw new InvalidClientSessionException();
+            }
         }
 
         public void KeepAlive()

@@ -118,16 +118,19 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
 
                         // This is the case where the billing user is flipping through the admin site, constantly connecting and disconnecting.. 
                         // We do not want to "reevaluate" or check the licensing limits. We already have a valid client session.
-                        if (_clientSessionsMap.ContainsKey(userSessionBom.CredentialKey))
+                        lock (SessionCreationLock)
                         {
-                            clientSession = _clientSessionsMap[userSessionBom.CredentialKey];
-                        }
-                        else
-                        {
-                            // Create a stub for the user credentials, since this cannot be retrieved.  Session Management will use the credential key to look up the record from the database.
-                            loginInformation.CredentialsToken = userSessionBom.CredentialKey;
-                            SecurityCredentials userCredentials = ObtainUserCredentials(loginInformation);
-                            clientSession = InitializeNewClientSession(userCredentials, userSessionBom);
+                            if (_clientSessionsMap.ContainsKey(userSessionBom.CredentialKey))
+                            {
+                                clientSession = _clientSessionsMap[userSessionBom.CredentialKey];
+                            }
+                            else
+                            {
+                                // Create a stub for the user credentials, since this cannot be retrieved.  Session Management will use the credential key to look up the record from the database.
+                                loginInformation.CredentialsToken = userSessionBom.CredentialKey;
+                                SecurityCredentials userCredentials = ObtainUserCredentials(loginInformation);
+                                clientSession = InitializeNewClientSession(userCredentials, userSessionBom);
+                            }
                         }
                     }                    
                     else
@@ -680,14 +683,14 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                                                     new object[] { "null" });
             }
 
-            if (!_clientSessionInfosMap.ContainsKey(technicianCredentials.Token))
-            {
-                throw new SessionManagementException((TrackIt.Framework.ErrorHandling.ErrorCode)SessionManagementErrorCode.SessionInformationNotFound,
-                                                    new object[] { technicianCredentials.PrincipalName });
-            }
-
             lock (SessionCreationLock)
             {
+                if (!_clientSessionInfosMap.ContainsKey(technicianCredentials.Token))
+                {
+                    throw new SessionManagementException((TrackIt.Framework.ErrorHandling.ErrorCode)SessionManagementErrorCode.SessionInformationNotFound,
+                                                        new object[] { technicianCredentials.PrincipalName });
+                }
+
                 return _clientSessionInfosMap[technicianCredentials.Token];
             }
         } // GetClientSessionInfo
