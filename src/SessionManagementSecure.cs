@@ -43,8 +43,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             // This forwards straight to the implementation. Any observer hooks, tracing and
             // exception wrapping happen in the local wrapper that holds this delegator, not here.
-            IClientSession ret = impl.OpenSession(loginInformation);
-            return ret;
+            return impl.OpenSession(loginInformation);
         }
         /// <summary>
         /// Returns if the given session identifier is a valid client session
@@ -61,8 +60,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             // A false result means the session is not valid. It is not an error, so the caller has
             // to branch on it rather than expect an exception.
-            bool ret = impl.IsValidSession(identifier);
-            return ret;
+            return impl.IsValidSession(identifier);
         }
         /// <summary>
         /// Ensures if the given session identifier is a valid client session.
@@ -95,8 +93,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             // The returned time comes from the implementation. This delegator neither changes nor
             // checks it.
-            DateTime ret = impl.KeepSessionAlive(clientSession);
-            return ret;
+            return impl.KeepSessionAlive(clientSession);
         }
         /// <summary>
         /// Closes the client session by removing from
@@ -128,7 +125,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         [System.Diagnostics.DebuggerNonUserCode]
         public void CloseSession(SecurityCredentials administratorCredentials, LoginInfo loginInformation)
         {
-            ((SessionManagement)impl).CloseSession(administratorCredentials, loginInformation);
+            impl.CloseSession(administratorCredentials, loginInformation);
         }
         /// <summary>
         /// Closes the client session by removing from
@@ -144,7 +141,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         [System.Diagnostics.DebuggerNonUserCode]
         public void CloseSession(SecurityCredentials administratorCredentials, Int32 technicianId)
         {
-            ((SessionManagement)impl).CloseSession(administratorCredentials, technicianId);
+            impl.CloseSession(administratorCredentials, technicianId);
         }
         /// <summary>
         /// Closes any existing client session for the technician.
@@ -156,8 +153,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             // The close and the open both happen inside the implementation, so this delegator adds
             // no ordering or atomicity of its own.
-            IClientSession ret = impl.CloseExistingAndOpenNewSession(loginInformation);
-            return ret;
+            return impl.CloseExistingAndOpenNewSession(loginInformation);
         }
         /// <summary>
         /// Closes the client sessions by removing from the store.
@@ -202,8 +198,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         public ClientSessionCollection GetAllSessions(SecurityCredentials administratorCredentials)
         {
             // The collection is returned exactly as the implementation built it.
-            ClientSessionCollection ret = impl.GetAllSessions(administratorCredentials);
-            return ret;
+            return impl.GetAllSessions(administratorCredentials);
         }
         /// <summary>
         /// Returns the state of the given session (locked or unlocked)
@@ -218,8 +213,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         public ClientSessionInfo GetClientSessionInfo(SecurityCredentials technicianCredentials)
         {
             // This is the session info for the technician named by the credentials, not by an id.
-            ClientSessionInfo ret = impl.GetClientSessionInfo(technicianCredentials);
-            return ret;
+            return impl.GetClientSessionInfo(technicianCredentials);
         }
 
         /// <summary>
@@ -234,8 +228,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             // This is a plain pass-through. Any lookup by technician id happens in the
             // implementation.
-            var ret = impl.IsTechnicianLoggedIn(technicianId);
-            return ret;
+            return impl.IsTechnicianLoggedIn(technicianId);
         }
         
         #endregion
