@@ -376,13 +376,10 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         
         private static SecurityCredentials ObtainUserCredentials(LoginInfo loginInformation)
         {
-            SecurityCredentials userCredentials = null;
             using (Security.Security securityGuard = SecurityFactory.GetInstance())
             {
-                userCredentials = securityGuard.Authenticate(loginInformation);
+                return securityGuard.Authenticate(loginInformation);
             }
-
-            return userCredentials;
         }
 
         private IClientSession CreateClientSession(LoginInfo loginInformation, ref DBSession dbSession, Technician technician, User user, SecurityCredentials userCredentials)
@@ -402,7 +399,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                 {
                     user.UserSessions.Add(userSessionBom);
                     LanguageDetailCollection languages = TrackIt.Core.Localization.Localization.ConfigurationManager.SystemLanguageConfiguration.SupportedLanguages;
-                    LanguageDetail matchedLang = languages.FirstOrDefault(lang => lang.TranslatId == (int)user.LanguagePreference);
+                    LanguageDetail matchedLang = languages.FirstOrDefault(lang => lang.TranslatId == user.LanguagePreference);
 
                     if (matchedLang != null)
                         SetUserSessionCulture(userSessionBom, matchedLang.CultureName);
@@ -462,12 +459,12 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                     UserSession userSessionBom = ValidateUserSession(clientSession.Identifier);
 
                     dbSession.Attach(userSessionBom);
-                    DateTime sessionCreationTime = DateTime.Now;
-                    userSessionBom.LastAccessDateTime = sessionCreationTime;
+                    DateTime lastAccessTime = DateTime.Now;
+                    userSessionBom.LastAccessDateTime = lastAccessTime;
                     dbSession.SaveChanges();
 
-                    ((ClientSession)clientSession).LastAccessTime = sessionCreationTime;
-                    return sessionCreationTime;
+                    ((ClientSession)clientSession).LastAccessTime = lastAccessTime;
+                    return lastAccessTime;
                 }
                 finally
                 {
@@ -661,13 +658,10 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
 
                 foreach (UserSession userSessionBom in userSessionBosData)
                 {
-                    ClientSession clientSession = InitializeNewClientSession(null, userSessionBom);
-                    clientSessions.Add(clientSession);
+                    clientSessions.Add(InitializeNewClientSession(null, userSessionBom));
                 }
 
-                var clientSessionCollection = new ClientSessionCollection(clientSessions);
-
-                return clientSessionCollection;
+                return new ClientSessionCollection(clientSessions);
             }
             catch (Exception exception)
             {
@@ -746,7 +740,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
             {
                 using (session = session.Connect())
                 {
-                    return TechnicianDAO.Instance().Retrieve(session, (object)technicianId);
+                    return TechnicianDAO.Instance().Retrieve(session, technicianId);
                 }
             }
             finally
@@ -806,7 +800,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
             {
                 using (session = session.Connect())
                 {
-                    return UserSessionDAO.Instance().Retrieve(session, (object)identifier.Id);
+                    return UserSessionDAO.Instance().Retrieve(session, identifier.Id);
                 }
             }
             catch (ObjectNotFoundException)
@@ -1108,9 +1102,7 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
         {
             string componentName = "SessionManagement";
             string componentPassword = ComponentEncryption.CreateComponentPassword( componentName );
-            ComponentName component = new ComponentName( componentName, componentPassword );
-            
-            return component;
+            return new ComponentName( componentName, componentPassword );
         } // CreateComponentName
 
         #endregion
