@@ -40,7 +40,6 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                         String interceptorClassName;
                         try
                         {
-                            interceptorClassName = null;
                             interceptorClassName = SessionManagement.ConfigurationManager.DeploymentSpec.InterceptorClass;
                             if (interceptorClassName.IsNotEmptyOrNullString())
                             {
