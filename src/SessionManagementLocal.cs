@@ -924,8 +924,8 @@ namespace TrackIt.Core.SessionManagement.ClientSessionManagementImpl
                         // Type.GetType returns null for a name it cannot resolve.
                         // Activator.CreateInstance then throws ArgumentNullException, which OnInit
                         // wraps as an initialization error.
-                        Type creationStrategyType1 = Type.GetType(creationStrategyClass);
-                        CreationStrategy = (IInstanceCreationStrategy) Activator.CreateInstance(creationStrategyType1);
+                        Type creationStrategyClassType = Type.GetType(creationStrategyClass);
+                        CreationStrategy = (IInstanceCreationStrategy) Activator.CreateInstance(creationStrategyClassType);
 
                         Log.Debug(ServiceLoggingCategory,
                                   "Using " + CreationStrategy + " to obtain instance of " +
