@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using TrackIt.Core.Credential;
 using TrackIt.Core.SessionManagement;
 using TrackIt.Framework.ErrorHandling;
 using Xunit;
@@ -11,8 +12,6 @@ namespace SessionManagement.Tests
     /// </summary>
     public class ConfigurationTests : SessionTest
     {
-        private const int Administrator = 2;
-
         [Fact]
         public void AlwaysCreate_GivesEachServiceItsOwnImplementation()
         {
@@ -20,7 +19,7 @@ namespace SessionManagement.Tests
             dynamic first = component.GetInstance();
             dynamic second = component.GetInstance();
 
-            dynamic session = first.OpenSession(component.Login(Administrator, "admin", "secret"));
+            dynamic session = first.OpenSession(component.Login((int) LoginType.Administrator, "admin", "secret"));
 
             Assert.True(second.IsValidSession(session.Identifier));
             Assert.Equal("admin", first.GetClientSessionInfo(session.ClientCredentials).PrincipalName);
